@@ -1,0 +1,27 @@
+namespace JalneLin.Remote
+{
+	public abstract class AbstractRemoteConnection
+	{
+		protected internal bool _isCompr;
+		protected internal bool _size64;
+
+		public abstract int receive(byte[] data, int offset, int size);
+
+		public abstract int send(byte[] data, int offset, int size);
+
+		public abstract bool isOpen();
+
+		public abstract void close();
+
+		public virtual void setCompression(bool useCompression)
+		{
+			_isCompr = useCompression;
+		}
+
+		public virtual void setUnsigned64BitEnabled(bool size64)
+		{
+			_size64 = size64;
+		}
+
+	}
+}

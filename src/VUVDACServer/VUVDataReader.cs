@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using VUV_Plugin;
+
+using JalneLin.Remote;
+
+namespace VUVDACServer
+{
+
+    public partial class VUVDataReader
+    {
+        private static string FULL_MS_DEVICE_ID = "fullms";
+        private VUV_Plugin.VUV_Plugin _dataAccess;
+
+        private int _sampleCount;
+        private float _stepSizeSetting;
+        private string _selectedFilter = FULL_MS_DEVICE_ID;
+
+        //Sample Info
+        private double _startTime;
+        private double _runTime;
+        private double _samplingRate;
+
+        private double[] _sampleRetentionTime;
+        public int NumberOfSamples {
+            get { return _sampleCount; }
+        }
+        public double StartTime
+        {
+            get { return _startTime; }
+        }
+        public double RunTime
+        {
+            get { return _runTime; }
+        }
+        public double SamplingRate
+        {
+            get { return _samplingRate; }
+        }
+        public double[] ScanAcquisitionTime
+        {
+            get { return _sampleRetentionTime; }
+        }
+
+        private double _firstWavelength = double.NaN;
+        private double _wavelengthInterval = double.NaN;
+
+        public VUVDataReader()
+        {
+            _dataAccess = null;
+        }
+
+        public void open(String fileName)
+        {
+            try
+            {
+                VUV.Open_File(fileName, ref _dataAccess);
+            }
+            catch (Exception e)
+            {
+                throw new IOException("Error Opening File", e);
+            }
+            readHeader();
+        }
+
+        public void close()
+        {
+            if (_dataAccess != null)
+            {
+                VUV.Close_File(_dataAccess);
+                _dataAccess = null;
+            }
+        }
+
+        public AbstractSpectralSample[] getSamplesStartingAtIndex(int index, uint size)
+        {
+            //boundary checks
+            if (index < 0 || index >= _sampleCount || size == 0)
+                return null;
+
+            if (index + size >= _sampleCount)
+                size = Convert.ToUInt32(_sampleCount - index);
+
+            try
+            {
+
+                DefaultSpectralSample[] ret = new DefaultSpectralSample[size];
+                float[,] values = null;
+
+                VUV.Get_ABS_From_Scan_Number_2D(_dataAccess,
+                    Convert.ToUInt32(index), _stepSizeSetting, size, ref values);
+
+                for (int i = 0; i < (long)size; i++)
+                {
+                    int count1 = values.GetLength(1);
+                    float[] tmpValues = new float[count1];
+                    for (int j = 0; j < count1; j++)
+                    {
+                        tmpValues[j] = values[i, j];
+                    }
+                    ret[i] = createSampleObj(tmpValues);
+                }
+                return ret;
+            }
+            catch (Exception e)
+            {
+                throw new IOException("Error Reading Intensities At Index", e);
+            }
+        }
+
+        public void setSelectedDevice(String deviceId)
+        {
+            _selectedFilter = deviceId;
+        }
+
+        public DeviceInfo getDeviceInfo()
+        {
+            string tmp; // tmp is a single string seperated by tabs
+
+            VUV.Get_Filter_Names_Str(_dataAccess, out tmp);
+            
+            // names is a array containing the filter names
+            String[] names = tmp.Split('\t');
+            Device[] devices = new Device[names.Length + 1];
+
+            int count = 0;
+
+            Device tmpDevice = new Device();
+            tmpDevice.name = "Full MS";
+            tmpDevice.identifier = FULL_MS_DEVICE_ID;
+            tmpDevice.sourceType = 0;
+
+            devices[count++] = tmpDevice;
+
+            foreach (String n in names)
+            {
+                tmpDevice = new Device();
+                tmpDevice.name = n;
+                tmpDevice.identifier = n;
+                tmpDevice.sourceType = 1;
+
+                devices[count++] = tmpDevice;
+            }
+
+            DeviceInfo ret = new DeviceInfo();
+            ret.devices = devices;
+
+            return ret;
+        }
+
+
+        public void setStepSize(float stepSize)
+        {
+            _stepSizeSetting = stepSize;
+            _firstWavelength = double.NaN;
+            _wavelengthInterval = double.NaN;
+        }
+    }
+}
