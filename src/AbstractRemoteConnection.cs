@@ -1,7 +1,7 @@
 namespace JalneLin.Remote
 {
 	#region AbstractRemoteConnection
-	public abstract class AbstractRemoteConnection 
+	public abstract partial class AbstractRemoteConnection 
 	{
 		#region abstract methods
 		/// <summary>

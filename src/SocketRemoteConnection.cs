@@ -48,6 +48,12 @@ namespace JalneLin.Remote
 		{
 			return !_client.Poll(1, SelectMode.SelectRead) && _client.Available == 0;
 		}
+
+		public override void close()
+		{
+			_client.Close();
+			_listener.Stop();
+		}
 		#endregion
 	}
 	#endregion

@@ -155,5 +155,67 @@ namespace VUVDACServer
             _firstWavelength = double.NaN;
             _wavelengthInterval = double.NaN;
         }
+
+        private void readHeader()
+        {
+            VUV.Get_Retention_Times(_dataAccess, ref _sampleRetentionTime);
+            _sampleCount = _sampleRetentionTime.Length;
+            _startTime = _sampleRetentionTime[0];
+            _runTime = _sampleRetentionTime[_sampleCount - 1] - _startTime;
+            _samplingRate = (_sampleCount - 1) / _runTime;
+
+            // a newly opened file gets its own wavelength axis
+            _firstWavelength = double.NaN;
+            _wavelengthInterval = double.NaN;
+        }
+
+        private DefaultSpectralSample createSampleObj(float[] values)
+        {
+            if (double.IsNaN(_firstWavelength) || double.IsNaN(_wavelengthInterval))
+            {
+                float[] wavelengths = null;
+                VUV.Get_Wavelengths(_dataAccess, _stepSizeSetting, ref wavelengths);
+                _firstWavelength = wavelengths[0];
+                _wavelengthInterval = wavelengths[1] - wavelengths[0];
+            }
+
+            // the wavelength stands in the m/z axis
+            DefaultSpectralSample sample = new DefaultSpectralSample(AbstractMSObjectEventHandler.MS_SCAN);
+            sample.setMSSpectra(new Spectrum[] {
+                new MassSpectrum(_firstWavelength, _wavelengthInterval, values, true) });
+            return sample;
+        }
+
+        public AbstractSpectralSample getSpectralSampleAtIndex(int index)
+        {
+            AbstractSpectralSample[] samples = getSamplesStartingAtIndex(index, 1);
+            return (samples == null) ? null : samples[0];
+        }
+
+        //returns the summed intensity at each scan point, or the selected filter's values
+        public double[] getSingleChannelArray()
+        {
+            double[] ret = new double[_sampleCount];
+            if (_selectedFilter == FULL_MS_DEVICE_ID)
+            {
+                float[,] values = null;
+                VUV.Get_ABS_From_Scan_Number_2D(_dataAccess, 0, _stepSizeSetting,
+                    Convert.ToUInt32(_sampleCount), ref values);
+                for (int i = 0; i < _sampleCount; i++)
+                {
+                    for (int j = 0; j < values.GetLength(1); j++)
+                    {
+                        ret[i] += values[i, j];
+                    }
+                }
+            }
+            else
+            {
+                float[] values = null;
+                VUV.Get_Filter_ABS(_dataAccess, _selectedFilter, ref values);
+                Array.Copy(values, ret, _sampleCount);
+            }
+            return ret;
+        }
     }
 }

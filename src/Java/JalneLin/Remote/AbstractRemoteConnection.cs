@@ -1,15 +1,9 @@
 namespace JalneLin.Remote
 {
-	public abstract class AbstractRemoteConnection
+	public abstract partial class AbstractRemoteConnection
 	{
 		protected internal bool _isCompr;
 		protected internal bool _size64;
-
-		public abstract int receive(byte[] data, int offset, int size);
-
-		public abstract int send(byte[] data, int offset, int size);
-
-		public abstract bool isOpen();
 
 		public abstract void close();
 
