@@ -60,12 +60,7 @@ namespace JalneLin.Remote.Tests
         private byte[] read(int length)
         {
             byte[] ret = new byte[length];
-            for (int n = 0; n < length; )
-            {
-                int got = _stream.Read(ret, n, length - n);
-                Assert.True(got > 0, "connection closed");
-                n += got;
-            }
+            _stream.ReadExactly(ret, 0, length);
             return ret;
         }
 
@@ -103,12 +98,11 @@ namespace JalneLin.Remote.Tests
             return Enumerable.Range(0, data.Length / 8).Select(i => BitConverter.ToDouble(data, i * 8)).ToArray();
         }
 
-        private string open(string text)
+        private void open(string text)
         {
             string file = Path.Combine(_folder, Guid.NewGuid() + ".txt");
             File.WriteAllText(file, text);
             Assert.Equal(0, set(AbstractMSObjectEventHandler.SET_OPEN_READER, file));
-            return file;
         }
 
         // the current scan's one spectrum: start, interval, absorbances
