@@ -46,7 +46,7 @@ namespace JalneLin.Remote
 
 		public override bool isOpen()
 		{
-			return !_client.Poll(1, SelectMode.SelectRead) && _client.Available == 0;
+			return !(_client.Poll(1, SelectMode.SelectRead) && _client.Available == 0);
 		}
 
 		public override void close()

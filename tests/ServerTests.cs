@@ -27,27 +27,32 @@ namespace JalneLin.Remote.Tests
             "0.5\t1\t2\t4\n1.0\t0.5\t1\t3\n1.5\t2\t2\t2\n";
 
         private readonly string _folder = Directory.CreateTempSubdirectory("vuv").FullName;
+        private readonly StringWriter _output = new StringWriter();
         private Thread _server;
         private NetworkStream _stream;
 
         public ServerTests()
         {
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
+            Console.SetOut(_output);
             _server = new Thread(() => RemoteConnection.VUVDataServer.Main(new[] { "0", "65536" }));
             _server.IsBackground = true;
             _server.Start();
+            _stream = connectToPrinted(0).GetStream();
+        }
 
-            Match port = Match.Empty;
-            for (int i = 0; i < 200 && !port.Success; i++)
+        // connects to the index-th port printed
+        private TcpClient connectToPrinted(int index)
+        {
+            MatchCollection ports = null;
+            for (int i = 0; i < 200 && (ports == null || ports.Count <= index); i++)
             {
                 Thread.Sleep(50);
-                lock (Console.Out) port = Regex.Match(output.ToString(), "<PORTNUMBER>(\\d+)</PORTNUMBER>");
+                lock (Console.Out) ports = Regex.Matches(_output.ToString(), "<PORTNUMBER>(\\d+)</PORTNUMBER>");
             }
-            Assert.True(port.Success, "no port printed");
-            TcpClient client = new TcpClient("127.0.0.1", int.Parse(port.Groups[1].Value));
+            Assert.True(ports.Count > index, "no port printed");
+            TcpClient client = new TcpClient("127.0.0.1", int.Parse(ports[index].Groups[1].Value));
             client.ReceiveTimeout = 10000;
-            _stream = client.GetStream();
+            return client;
         }
 
         public void Dispose()
@@ -128,6 +133,20 @@ namespace JalneLin.Remote.Tests
             Assert.Equal(0, read(1)[0]);
             send(EXIT, 0, null);
             Assert.True(_server.Join(10000));
+
+            // open while the host's bytes wait unread, closed once it hangs up and all is read
+            SocketRemoteConnection connection = new SocketRemoteConnection();
+            Thread accept = new Thread(() => connection.connect(0));
+            accept.Start();
+            TcpClient host = connectToPrinted(1);
+            Assert.True(accept.Join(10000));
+            host.GetStream().Write(new byte[] { ENDIAN, 0, 0 });
+            Thread.Sleep(200);
+            Assert.True(connection.isOpen());
+            Assert.Equal(3, connection.receive(new byte[3], 0, 3));
+            host.Close();
+            Assert.Equal(0, connection.receive(new byte[3], 0, 3));
+            Assert.False(connection.isOpen());
         }
 
         [Fact]
