@@ -1,5 +1,4 @@
 using System;
-using JalneLin.Remote;
 
 namespace JalneLin.Remote
 {

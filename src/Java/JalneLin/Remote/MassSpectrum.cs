@@ -1,10 +1,7 @@
 using System;
-using JalneLin.Remote;
 
 namespace JalneLin.Remote
 {
-    using JalneLin.Remote;
-
     public class MassSpectrum : Spectrum
     {
         private object _mz;

@@ -1,12 +1,7 @@
 using System;
-using JalneLin.Remote;
 
 namespace JalneLin.Remote
 {
-    using JalneLin.Remote;
-
-    using System;
-
     public abstract class Spectrum
     {
         protected object _intensity;
