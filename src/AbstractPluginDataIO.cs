@@ -39,7 +39,7 @@ namespace JalneLin.Remote
 		public override byte[] onGetEvent(byte command, String[] args)
 		{
 			byte[] ret = null;
-			_errorCode = 0;
+			_errorCode = SUCCESS;
 			switch (command)
 			{                    
 				case GET_DEVICE_INFO:
@@ -67,14 +67,14 @@ namespace JalneLin.Remote
 			if(ret == null)
 			{
 				ret = new byte[0];
-				_errorCode = 101;
+				_errorCode = NULL_ERR_CODE;
 			}
 			return ret;
 		}
 
 		public override void onSetEvent(byte command, String[] args)
 		{
-			_errorCode = 0;
+			_errorCode = SUCCESS;
 			switch (command)
 			{
 				case SET_ALTERNATE_DEVICE:

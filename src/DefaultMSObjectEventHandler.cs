@@ -24,7 +24,7 @@ namespace JalneLin.Remote
         protected double[] _calibrationCoefficients;
         protected bool _isProfileAvailable;
         protected byte _msScanLevel = 1; //default is MS Type 1
-        protected byte _polarity = 0; //default is no polarity specified
+        protected byte _polarity = UNSPECIFIED_POLARITY; //default is no polarity specified
         protected Dictionary<string, string> _miscInfo = new Dictionary<string, string>();
 
         protected const string POLARITY_KEY = "Selected Ion Polarity";
@@ -43,15 +43,15 @@ namespace JalneLin.Remote
             _preferredIonPolarity = type;
 
             string polarity = "";
-            if (_preferredIonPolarity == 1)
+            if (_preferredIonPolarity == NEGATIVE_POLARITY)
             {
                 polarity = "Negative Ion Mode";
             }
-            else if (_preferredIonPolarity == 2)
+            else if (_preferredIonPolarity == POSITIVE_POLARITY)
             {
                 polarity = "Positive Ion Mode";
             }
-            else if (_preferredIonPolarity == 3)
+            else if (_preferredIonPolarity == MIXED_POLARITY)
             {
                 polarity = "Mixed Ion Mode";
             }
@@ -166,7 +166,7 @@ namespace JalneLin.Remote
             _calibrationCoefficients = new double[0];
             _isProfileAvailable = false;
             _msScanLevel = 1;
-            _preferredStorage = 0;
+            _preferredStorage = PEAK_STORAGE;
             _miscInfo.Clear();
         }
     }

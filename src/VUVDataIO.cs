@@ -82,7 +82,7 @@ namespace JalneLin.Remote
         /// <param name="args">arguments</param>
         public override void onSetEvent(byte command, String[] args)
         {
-            _errorCode = 0;
+            _errorCode = SUCCESS;
             switch (command)
             {
                 case SET_WAVELENGTH_STEPSIZE:
@@ -135,7 +135,7 @@ namespace JalneLin.Remote
 
             if (sample == null)
             {
-                _errorCode = 101;
+                _errorCode = NULL_ERR_CODE;
             }
 
             _samplePosition++;
@@ -149,7 +149,7 @@ namespace JalneLin.Remote
 
             if (sample == null)
             {
-                _errorCode = 101;
+                _errorCode = NULL_ERR_CODE;
             }
 
             return sample;
@@ -230,7 +230,7 @@ namespace JalneLin.Remote
 
         protected override byte getIonPolarity()
         {
-            return 0;
+            return UNSPECIFIED_POLARITY;
         }
     }
     #endregion

@@ -128,7 +128,7 @@ namespace VUVDACServer
             Device tmpDevice = new Device();
             tmpDevice.name = "Full MS";
             tmpDevice.identifier = FULL_MS_DEVICE_ID;
-            tmpDevice.sourceType = 0;
+            tmpDevice.sourceType = AbstractPluginDataIO.MULTI_CHANNEL_SOURCE_TYPE;
 
             devices[count++] = tmpDevice;
 
@@ -137,7 +137,7 @@ namespace VUVDACServer
                 tmpDevice = new Device();
                 tmpDevice.name = n;
                 tmpDevice.identifier = n;
-                tmpDevice.sourceType = 1;
+                tmpDevice.sourceType = AbstractPluginDataIO.SINGLE_CHANNEL_SOURCE_TYPE;
 
                 devices[count++] = tmpDevice;
             }
