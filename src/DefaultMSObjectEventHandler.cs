@@ -146,7 +146,6 @@ namespace JalneLin.Remote
             int mapSize = _miscInfo.Count;
             String[] info = new String[mapSize];
             int i = 0;
-            _miscInfo.GetEnumerator();
             foreach (KeyValuePair<string, string> pair in _miscInfo)
             {
                 info[i++] = pair.Key.ToString() + "\t" + pair.Value.ToString();

@@ -123,7 +123,7 @@ namespace JalneLin.Remote
             if (index == 0)
             {
                 _buffer = _reader.getSamplesStartingAtIndex(_samplePosition,
-                    (uint) BUFFER_SIZE);
+                    BUFFER_SIZE);
             }
 
             AbstractSpectralSample sample = null;

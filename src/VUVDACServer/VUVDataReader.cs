@@ -90,7 +90,7 @@ namespace VUVDACServer
                 VUV.Get_ABS_From_Scan_Number_2D(_dataAccess,
                     Convert.ToUInt32(index), _stepSizeSetting, size, ref values);
 
-                for (int i = 0; i < (long)size; i++)
+                for (int i = 0; i < size; i++)
                 {
                     int count1 = values.GetLength(1);
                     float[] tmpValues = new float[count1];

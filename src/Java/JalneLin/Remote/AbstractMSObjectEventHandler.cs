@@ -10,7 +10,7 @@ namespace JalneLin.Remote
 		protected const byte NULL_ERR_CODE = 101;
 
 		//===MS Scan Constants
-		public const byte MSMS_UNKNOWN = unchecked((byte)255);
+		public const byte MSMS_UNKNOWN = 255;
 		public const byte MS_OTHER = 0;
 		public const byte MS_SCAN = 1;
 		public const byte MSMS_MRM = 2;

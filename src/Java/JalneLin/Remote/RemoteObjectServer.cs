@@ -142,7 +142,7 @@ namespace JalneLin.Remote
 		{
 			if (!BitConverter.IsLittleEndian)
 			{
-				return unchecked((byte)0xFF);
+				return 0xFF;
 			}
 			else
 			{
