@@ -98,7 +98,7 @@ namespace JalneLin.Remote
             return _scanAcquisitionTimes;
         }
 
-        protected override bool getHasScanAquisitionTime()
+        protected override bool getHasScanAcquisitionTime()
         {
             return !(getScanAcquisitionTime() == null);
         }

@@ -188,7 +188,7 @@ namespace JalneLin.Remote
             return _reader.NumberOfSamples;
         }
 
-        protected override bool getHasScanAquisitionTime()
+        protected override bool getHasScanAcquisitionTime()
         {
             return !(_reader.ScanAcquisitionTime == null);
         }

@@ -32,7 +32,7 @@ namespace JalneLin.Remote.Tests
                 handler.onSetEvent(AbstractMSObjectEventHandler.SET_PREFERRED_ION_POLARITY, new[] { values[i] });
                 Assert.Equal(modes[i], Encoding.UTF8.GetString(
                     handler.onGetEvent(GET_KEY_VALUE, new[] { "Selected Ion Polarity" })));
-                byte[][] misc = handler.onMulitpleGetEvent(GET_MISC_INFO, new string[0]);
+                byte[][] misc = handler.onMultipleGetEvent(GET_MISC_INFO, new string[0]);
                 Assert.Single(misc);
                 Assert.Equal("Selected Ion Polarity\t" + modes[i], Encoding.UTF8.GetString(misc[0]));
             }

@@ -46,7 +46,7 @@ namespace JalneLin.Remote
 		private const byte GET_MS1 = 22;
 		private const byte GET_MS2 = 23;
 		private const byte GET_MS2ION = 24;
-		private const byte GET_MS2_SCAN_ACQUISTION_TIME = 25;
+		private const byte GET_MS2_SCAN_ACQUISITION_TIME = 25;
 		private const byte GET_MS_SCAN_LEVEL = 26;
 
 		public const byte PEAK_STORAGE = 0;
@@ -110,8 +110,8 @@ namespace JalneLin.Remote
 				case GET_MS2ION:
 					res = EventHandlerUtil.doubleArrayToBytes(_currentSample.getMS2Ions());
 					break;
-				case GET_MS2_SCAN_ACQUISTION_TIME:
-					res = EventHandlerUtil.doubleArrayToBytes(_currentSample.getMS2ScanAquisitionTime());
+				case GET_MS2_SCAN_ACQUISITION_TIME:
+					res = EventHandlerUtil.doubleArrayToBytes(_currentSample.getMS2ScanAcquisitionTime());
 					break;
 				case GET_MS_SCAN_LEVEL:
 					byte msScanLevel = getMSScanLevel();
@@ -119,7 +119,7 @@ namespace JalneLin.Remote
 					res[0] = msScanLevel;
 					break;
 				case GET_HAS_SCAN_ACQUISITION_TIME:
-					byte hasSAT = (getHasScanAquisitionTime()) ? (byte)1 : (byte)0;
+					byte hasSAT = (getHasScanAcquisitionTime()) ? (byte)1 : (byte)0;
 					res = new byte[1];
 					res[0] = hasSAT;
 					break;
@@ -189,7 +189,7 @@ namespace JalneLin.Remote
 
 		protected abstract int getNumberOfSpectra();
 
-		protected abstract bool getHasScanAquisitionTime();
+		protected abstract bool getHasScanAcquisitionTime();
 
 		protected abstract bool getHasProfileData();
 
@@ -217,7 +217,7 @@ namespace JalneLin.Remote
 		 */
 		protected abstract AbstractSpectralSample getReadDirect(int index);
 
-		public override byte[][] onMulitpleGetEvent(byte command, String[] args)
+		public override byte[][] onMultipleGetEvent(byte command, String[] args)
 		{
 			byte[][] res = null;
 			this._errorCode = SUCCESS;

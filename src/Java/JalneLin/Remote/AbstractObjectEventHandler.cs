@@ -15,7 +15,7 @@ namespace JalneLin.Remote
 
         public abstract void onSetEvent(byte command, String[] args);
 
-        public abstract byte[][] onMulitpleGetEvent(byte command, String[] args);
+        public abstract byte[][] onMultipleGetEvent(byte command, String[] args);
 
         public abstract byte getErrorCode();
 

@@ -11,6 +11,6 @@ namespace JalneLin.Remote
         public abstract int getMS2Size();
         public abstract byte[] getMS2SpectrumAt(int index);
 
-        public abstract double[] getMS2ScanAquisitionTime();
+        public abstract double[] getMS2ScanAcquisitionTime();
     }
 }

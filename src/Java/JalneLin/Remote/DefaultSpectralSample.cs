@@ -55,13 +55,13 @@ namespace JalneLin.Remote
             ms2Spectra = spectra;
         }
 
-        public override double[] getMS2ScanAquisitionTime()
+        public override double[] getMS2ScanAcquisitionTime()
         {
 
             return ms2ScanTimes;
         }
 
-        public void setMS2ScanAquisitionTime(double[] times)
+        public void setMS2ScanAcquisitionTime(double[] times)
         {
             ms2ScanTimes = times;
         }

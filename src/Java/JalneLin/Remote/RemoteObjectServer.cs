@@ -68,7 +68,7 @@ namespace JalneLin.Remote
 						_connection.send(outList, 0, 1);
 						break;
 					case M_GET_EVENT:
-						byte[][] tmpMBArr = _objEventHandler.onMulitpleGetEvent(b[COMMAND_ID], args);
+						byte[][] tmpMBArr = _objEventHandler.onMultipleGetEvent(b[COMMAND_ID], args);
 
 						byte[] hBytes = getHeader(_objEventHandler.getErrorCode(), tmpMBArr.Length);
 						_connection.send(hBytes, 0, hBytes.Length);
