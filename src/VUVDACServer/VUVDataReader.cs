@@ -92,9 +92,9 @@ namespace VUVDACServer
 
                 for (int i = 0; i < size; i++)
                 {
-                    int count1 = values.GetLength(1);
-                    float[] tmpValues = new float[count1];
-                    for (int j = 0; j < count1; j++)
+                    int wavelengthCount = values.GetLength(1);
+                    float[] tmpValues = new float[wavelengthCount];
+                    for (int j = 0; j < wavelengthCount; j++)
                     {
                         tmpValues[j] = values[i, j];
                     }
